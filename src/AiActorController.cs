@@ -1,0 +1,482 @@
+using System;
+using System.Collections.Generic;
+using Ravenfield.Trigger;
+using UnityEngine;
+
+public partial class AiActorController : ActorController, IScriptedPathSeekerCallbackTarget
+{
+	private IEnumerator<object> AgentRoutine()
+	{
+		yield return 0;
+		while (true)
+		{
+			if (!base.isDriver && targetVehicle != null && !targetVehicle.gameObject.activeInHierarchy)
+			{
+				DropTargetVehicle();
+			}
+			// The countermeasure timer is restarted every frame while no missile tracks the
+			// vehicle, so it only counts down once tracking starts, giving a random delay between
+			// MIN and MAX before reacting.
+			if (!isDriver || !actor.seat.vehicle.IsBeingTrackedByMissile())
+			{
+				countermeasureReactAction.StartLifetime(UnityEngine.Random.Range(PARAMETERS.MISSILE_LAUNCH_COUNTERMEASURE_TIME_MIN, PARAMETERS.MISSILE_LAUNCH_COUNTERMEASURE_TIME_MAX));
+			}
+			if (base.isDriver)
+			{
+				vehicleSpeedLimitMultiplier = 1f;
+				SpeedLimitZone[] array = ActorManager.instance.speedLimitZones;
+				foreach (SpeedLimitZone speedLimitZone in array)
+				{
+					if (speedLimitZone.IsInside(actor.Position()))
+					{
+						// Overlapping zones apply the slowest multiplier; outside all zones it
+						// stays 1.
+						vehicleSpeedLimitMultiplier = Mathf.Min(vehicleSpeedLimitMultiplier, speedLimitZone.speedMultiplier);
+					}
+				}
+			}
+			if (base.isSeated && actor.seat.vehicle != null && base.isDriver)
+			{
+				Vehicle vehicle = actor.seat.vehicle;
+				Type type = vehicle.GetType();
+				Matrix4x4 localToWorldMatrix = vehicle.transform.localToWorldMatrix;
+				Vector3 transformCenterWorld = localToWorldMatrix.MultiplyPoint(Vector3.zero);
+				Vector3 up = localToWorldMatrix.MultiplyVector(Vector3.up);
+				Vector3 forward = localToWorldMatrix.MultiplyVector(Vector3.forward);
+				// The vehicle's up vector points downward, so it is upside down; the leader gives
+				// it up and the squad goes on foot.
+				if (isSquadLeader && up.y < 0f)
+				{
+					vehicle.stuck = true;
+					squad.ContinueOnFoot();
+				}
+				else if (hasPath)
+				{
+					forceAntiStuckReverse = false;
+					bool flag = type == typeof(Car) || type == typeof(Boat) || type == typeof(Tank);
+					// Ground vehicles with free seats hold still for a player on their own team
+					// who is walking up, unless the player already leads the squad.
+					waitForPlayer = (flag && !vehicle.IsFull() && actor.team == GameManager.PlayerTeam() && !squad.HasPlayerLeader() && PlayerIsApproaching());
+					if (type == typeof(ArcadeCar))
+					{
+						Vector3 waypointDelta = GetWaypointDelta();
+						ArcadeCar arcadeCar = (ArcadeCar)(object)vehicle;
+						canTurnCarTowardsWaypoint = arcadeCar.CanTurnTowards(waypointDelta);
+					}
+					if (!IsLastWaypoint() && flag)
+					{
+						Vector3 upcomingBetweenWaypointsDelta = GetUpcomingBetweenWaypointsDelta().ToGround();
+						GetWaypointDelta().ToGround();
+						// The segment after the next waypoint is zero length on the ground, so
+						// that waypoint is skipped for cars, boats and tanks.
+						if (upcomingBetweenWaypointsDelta == Vector3.zero)
+						{
+							waypoint++;
+						}
+					}
+					if (squad == null || !squad.pickingUpPassengers)
+					{
+						Vector3 vector = vehicle.LocalVelocity();
+						// Moving forward or backward faster than 1 unit per second, or halting on
+						// purpose, resets the 2.5 s timer, so only 2.5 s of slow travel without a
+						// halt counts as stuck.
+						if (IsHalted() || Mathf.Abs(vector.z) > 1f)
+						{
+							vehicleIsNotStuckAction.StartLifetime(2.5f);
+						}
+						else if (vehicleIsNotStuckAction.TrueDone())
+						{
+							// A watercraft with a set route that has run aground cannot reverse
+							// off land, so the vehicle is marked stuck and the squad goes on foot.
+							if (vehicle.IsWatercraft() && vehicle.aiType != Vehicle.AiType.Roam && !vehicle.IsInWater())
+							{
+								vehicle.stuck = true;
+								squad.ContinueOnFoot();
+							}
+							else
+							{
+								PushAntiStuckEvent();
+								forceAntiStuckReverse = true;
+								Debug.Log("Force Reverse");
+								forceReverseAction.Start();
+								// The routine stays here, yielding each frame, until the reverse
+								// timer runs out, so none of the later checks in this loop run
+								// while reversing.
+								while (!forceReverseAction.TrueDone())
+								{
+									yield return 0;
+								}
+								forceAntiStuckReverse = false;
+								// The driver may have left the seat while reversing; continue
+								// skips the stuck reset and path recalculation, which need a seat.
+								if (!isSeated)
+								{
+									continue;
+								}
+								// Gives a longer 3.5 s window after reversing before the vehicle
+								// can be called stuck again.
+								vehicleIsNotStuckAction.StartLifetime(3.5f);
+								RecalculatePath();
+							}
+						}
+					}
+				}
+				// Starts a 4 s attack run when a spotted target is ahead of the vehicle and under
+				// 300 m away; the 8 s cooldown spaces runs apart.
+				if (actor.seat.HasAnyMountedWeapons() && HasSpottedTarget() && Vector3.Dot(forward, target.CenterPosition() - transformCenterWorld) > 0f && attackRunAction.TrueDone() && attackRunCooldownAction.TrueDone() && Vector3.Distance(transformCenterWorld, target.transform.position) < 300f)
+				{
+					attackRunAction.StartLifetime(4f);
+					attackRunCooldownAction.StartLifetime(8f);
+				}
+				if (squad.ShouldWaitForPassengers(vehicle))
+				{
+					helicopterTakeoffAction.Start();
+					signalPassengersEnterAircraft = false;
+				}
+				if (type == typeof(Airplane) && actor.seat.HasAnyMountedWeapons() && HasSpottedTarget() && attackRunAction.TrueDone())
+				{
+					Vector3 vector2 = target.CenterPosition() - transformCenterWorld;
+					Vector3 vector3 = vector2.ToGround();
+					// Pitch below the horizon in degrees, positive when the target is lower than
+					// the plane. Atan2 of rise over ground distance, negated, times 180/pi; a
+					// target 100 m ahead and 100 m below gives +45, which fails the under-30
+					// check, so runs only start on shallow dives.
+					float num = (0f - Mathf.Atan2(vector2.y, vector3.magnitude)) * 57.29578f;
+					if (attackRunAction.TrueDone() && attackRunCooldownAction.TrueDone() && Vector3.Dot(forward.ToGround().normalized, vector3.normalized) > PLANE_START_ATTACK_DOT && vector3.magnitude > 80f && num < 30f)
+					{
+						attackRunAction.StartLifetime(8f);
+						attackRunCooldownAction.StartLifetime(8f);
+					}
+				}
+			}
+			// Within 4 units plus the vehicle's pathing radius, the actor stops pathing but keeps
+			// the target vehicle, then takes a seat.
+			if (actor.CanEnterSeat() && HasTargetVehicle() && Vector3.Distance(actor.CenterPosition(), targetVehicle.transform.position) < 4f + targetVehicle.pathingRadius)
+			{
+				CancelPath(clearTargetVehicle: false);
+				if (!targetVehicle.IsFull())
+				{
+					// Exclusive seating is asked for unless this is a plain member boarding its
+					// own squad's vehicle under a leader who is not the player.
+					bool exclusive = squad == null || squad.squadVehicle != targetVehicle || isSquadLeader || squad.HasPlayerLeader();
+					EnterSeat(targetVehicle.GetEmptySeat(exclusive));
+				}
+				else
+				{
+					// The vehicle filled up on the way, so this actor splits off into a new squad.
+					CreateRougeSquad();
+				}
+			}
+			yield return 0;
+		}
+	}
+
+	private IEnumerator<object> SquadRoutine()
+	{
+		yield return 0;
+		while (true)
+		{
+			isSprinting = UpdateSprintFlag();
+			aboutToEnterCaptureZoneAttack = false;
+			// Re-paths to the target vehicle when the last request went only to the nearest
+			// navmesh point or ended more than 4 units from where the vehicle is now.
+			if (IsEnteringVehicle() && hasPath && !IsInTemporaryCover() && (lastGotoRequest.closestOnNavmesh || (lastGotoRequest.destination - targetVehicle.transform.position).ToGround().magnitude > 4f))
+			{
+				GotoTargetVehicle(false);
+			}
+			if (squad == null)
+			{
+				yield return 0;
+				continue;
+			}
+			if (isSquadLeader)
+			{
+				if (hasPath && sprintCooldownAction.TrueDone() && !HasTarget())
+				{
+					StartSprint();
+				}
+				// Once the combat path override ends, the leader resumes the squad's last move
+				// order.
+				if (!hasPath && combatMovementHasOverridenLeaderPath)
+				{
+					combatMovementHasOverridenLeaderPath = false;
+					squad.ReissueLastMoveSegment();
+				}
+				squad.Update();
+				if (squad.order != null && squad.order.type == Squad.Order.Type.Attack && squad.order.target != null)
+				{
+					float num = Vector3.Distance(base.transform.position, squad.order.target.transform.position);
+					float captureRange = squad.order.target.GetCaptureRange();
+					// True only in the ring between one and two capture ranges from the attack
+					// target; inside the zone it is false again.
+					aboutToEnterCaptureZoneAttack = num < 2f * captureRange && num > captureRange;
+				}
+			}
+			if (!isSeated && AllowCombatOverrideMovement())
+			{
+				if (squad == null || squad.AllowTakeTemporaryCover())
+				{
+					if (IsTakingFire())
+					{
+						FindTemporaryCoverTowardsDirection(takingFireDirection);
+						StartSprint();
+					}
+					else if (HasSpottedTarget())
+					{
+						FindTemporaryCoverTowardsPosition(target.CenterPosition());
+						StartSprint();
+					}
+				}
+				else if (HasSpottedTarget() && !IsStrafingTarget() && targetDistance < 30f)
+				{
+					StrafeTarget();
+				}
+			}
+			if (IsPatrolingBase())
+			{
+				if (!hasPath)
+				{
+					Vector3 position = squad.order.source.RandomPatrolPosition();
+					Goto(position, false);
+				}
+			}
+			else if (!isSquadLeader)
+			{
+				if (cachedIsFollowing)
+				{
+					if (!actor.parachuteDeployed && !GotoFollowPointIsCoolingDown())
+					{
+						GotoFollowPoint();
+					}
+				}
+				else if (!HasPath() && squad.passengersDroppedoutsideTransportVehicle && !squad.pickingUpPassengers && squad.order != null)
+				{
+					Vector3 position2 = squad.order.target.RandomPositionInCaptureZone();
+					Goto(position2, false);
+				}
+				else if (squad.HasPlayerLeader() && isSeated && actor.seat.vehicle.claimingSquad != squad && !actor.seat.vehicle.playerIsInside)
+				{
+					LeaveVehicle(false);
+				}
+			}
+			if (IsRepairing() && !actor.activeWeapon.CanRepair())
+			{
+				SwitchToRepairWeapon();
+			}
+			if (IsEnteringVehicle() && !hasPath)
+			{
+				GotoExactDestination(targetVehicle.transform.position, false);
+			}
+			yield return 0;
+		}
+	}
+
+	private IEnumerator<object> UpgradedAgentRoutine()
+	{
+		yield return 0;
+		while (true)
+		{
+			if (!base.isDriver && targetVehicle != null && !targetVehicle.gameObject.activeInHierarchy)
+			{
+				DropTargetVehicle();
+			}
+			if (!isDriver || !actor.seat.vehicle.IsBeingTrackedByMissile())
+			{
+				countermeasureReactAction.StartLifetime(UnityEngine.Random.Range(PARAMETERS.MISSILE_LAUNCH_COUNTERMEASURE_TIME_MIN, PARAMETERS.MISSILE_LAUNCH_COUNTERMEASURE_TIME_MAX));
+			}
+			if (base.isDriver)
+			{
+				vehicleSpeedLimitMultiplier = 1f;
+				SpeedLimitZone[] array = ActorManager.instance.speedLimitZones;
+				foreach (SpeedLimitZone speedLimitZone in array)
+				{
+					if (speedLimitZone.IsInside(actor.Position()))
+					{
+						vehicleSpeedLimitMultiplier = Mathf.Min(vehicleSpeedLimitMultiplier, speedLimitZone.speedMultiplier);
+					}
+				}
+			}
+			if (base.isSeated && actor.seat.vehicle != null && base.isDriver)
+			{
+				Vehicle vehicle = actor.seat.vehicle;
+				Type type = vehicle.GetType();
+				Matrix4x4 localToWorldMatrix = vehicle.transform.localToWorldMatrix;
+				Vector3 transformCenterWorld = localToWorldMatrix.MultiplyPoint(Vector3.zero);
+				Vector3 up = localToWorldMatrix.MultiplyVector(Vector3.up);
+				Vector3 forward = localToWorldMatrix.MultiplyVector(Vector3.forward);
+				// Planes are left out of the upside-down check, since they can roll inverted in
+				// flight.
+				if (isSquadLeader && up.y < 0f && type != typeof(Airplane))
+				{
+					vehicle.stuck = true;
+					squad.ContinueOnFoot();
+				}
+				else if (hasPath)
+				{
+					forceAntiStuckReverse = false;
+					bool flag = type == typeof(Car) || type == typeof(Boat) || type == typeof(Tank);
+					waitForPlayer = (flag && !vehicle.IsFull() && actor.team == GameManager.PlayerTeam() && !squad.HasPlayerLeader() && PlayerIsApproaching());
+					if (type == typeof(ArcadeCar))
+					{
+						Vector3 waypointDelta = GetWaypointDelta();
+						ArcadeCar arcadeCar = (ArcadeCar)(object)vehicle;
+						canTurnCarTowardsWaypoint = arcadeCar.CanTurnTowards(waypointDelta);
+					}
+					if (!IsLastWaypoint() && flag)
+					{
+						Vector3 upcomingBetweenWaypointsDelta = GetUpcomingBetweenWaypointsDelta().ToGround();
+						GetWaypointDelta().ToGround();
+						if (upcomingBetweenWaypointsDelta == Vector3.zero)
+						{
+							waypoint++;
+						}
+					}
+					if (squad == null || !squad.pickingUpPassengers)
+					{
+						Vector3 vector = vehicle.LocalVelocity();
+						if (IsHalted() || Mathf.Abs(vector.z) > 1f)
+						{
+							vehicleIsNotStuckAction.StartLifetime(2.5f);
+						}
+						else if (vehicleIsNotStuckAction.TrueDone())
+						{
+							if (vehicle.IsWatercraft() && vehicle.aiType != Vehicle.AiType.Roam && !vehicle.IsInWater())
+							{
+								vehicle.stuck = true;
+								squad.ContinueOnFoot();
+							}
+							else
+							{
+								PushAntiStuckEvent();
+								forceAntiStuckReverse = true;
+								Debug.Log("Force Reverse");
+								forceReverseAction.Start();
+								// Same hold as the other routine: nothing below runs each frame
+								// until the forced reverse ends.
+								while (!forceReverseAction.TrueDone())
+								{
+									yield return 0;
+								}
+								forceAntiStuckReverse = false;
+								if (!isSeated)
+								{
+									continue;
+								}
+								vehicleIsNotStuckAction.StartLifetime(3.5f);
+								RecalculatePath();
+							}
+						}
+					}
+				}
+				// Here the forward attack run and passenger wait apply only to helicopters.
+				if (type == typeof(Helicopter))
+				{
+					if (actor.seat.HasAnyMountedWeapons() && HasSpottedTarget() && Vector3.Dot(forward, target.CenterPosition() - transformCenterWorld) > 0f && attackRunAction.TrueDone() && attackRunCooldownAction.TrueDone() && Vector3.Distance(transformCenterWorld, target.transform.position) < 300f)
+					{
+						attackRunAction.StartLifetime(4f);
+						attackRunCooldownAction.StartLifetime(8f);
+					}
+					if (squad.ShouldWaitForPassengers(vehicle))
+					{
+						helicopterTakeoffAction.Start();
+						signalPassengersEnterAircraft = false;
+					}
+				}
+				if (type == typeof(Airplane) && actor.seat.HasAnyMountedWeapons() && HasSpottedTarget() && attackRunAction.TrueDone())
+				{
+					Vector3 vector2 = target.CenterPosition() - transformCenterWorld;
+					Vector3 vector3 = vector2.ToGround();
+					// Same dive-angle rule as the other routine: negated atan2 of height over
+					// ground distance, in degrees, must stay under 30, and the target must be over
+					// 80 m away on the ground.
+					float num = (0f - Mathf.Atan2(vector2.y, vector3.magnitude)) * 57.29578f;
+					if (attackRunAction.TrueDone() && attackRunCooldownAction.TrueDone() && Vector3.Dot(forward.ToGround().normalized, vector3.normalized) > PLANE_START_ATTACK_DOT && vector3.magnitude > 80f && num < 30f)
+					{
+						attackRunAction.StartLifetime(8f);
+						attackRunCooldownAction.StartLifetime(8f);
+					}
+				}
+			}
+			if (actor.CanEnterSeat() && HasTargetVehicle() && Vector3.Distance(actor.CenterPosition(), targetVehicle.transform.position) < 4f + targetVehicle.pathingRadius)
+			{
+				CancelPath(clearTargetVehicle: false);
+				if (!targetVehicle.IsFull())
+				{
+					bool exclusive = squad == null || squad.squadVehicle != targetVehicle || isSquadLeader || squad.HasPlayerLeader();
+					EnterSeat(targetVehicle.GetEmptySeat(exclusive));
+				}
+				else
+				{
+					CreateRougeSquad();
+				}
+			}
+			yield return 0;
+		}
+	}
+
+	private IEnumerator<object> CombatRoutine()
+	{
+		yield return 0;
+		new TimedAction(3f, false);
+		while (true)
+		{
+			if (IsMeleeCharging())
+			{
+				Goto(target.Position() - base.actor.transform.forward, false);
+				StartSprint();
+			}
+			// A kept target is refreshed only while it is visible and the active weapon can hurt
+			// it; otherwise the timer runs out and a new target is picked.
+			if (target != null && KeepTarget() && !keepTargetAction.TrueDone())
+			{
+				if (ActorManager.ActorsCanSeeEachOther(actor, target) && actor.activeWeapon != null && GetWeaponEffectivenessAgainstTarget(actor.activeWeapon, target) > 0)
+				{
+					keepTargetAction.Start();
+				}
+			}
+			else
+			{
+				Actor nextTargetOfActor = ActorManager.GetNextTargetOfActor(actor);
+				if (nextTargetOfActor != null)
+				{
+					SetTarget(nextTargetOfActor);
+				}
+				else if (target != null)
+				{
+					DropTarget();
+				}
+			}
+			if (HasSpottedTarget())
+			{
+				infantryFocus.UpdateTargetDistance(targetDistance);
+				vehicleFocus.UpdateTargetDistance(targetDistance);
+				hugeVehicleFocus.UpdateTargetDistance(targetDistance);
+				if (AllowCombatOverrideMovement())
+				{
+					if (!engageTargetWhileProne)
+					{
+						CheckEngageTargetWhileProne();
+					}
+					// Halting is skipped while taking fire. Preferred strategies halt only at
+					// preferred effectiveness, long-range ones only past the long-range threshold;
+					// moving while prone always halts.
+					if (actor.activeWeapon != null && actor.activeWeapon.configuration.haltStrategy > Weapon.HaltStrategy.Never && !IsTakingFire())
+					{
+						Weapon.HaltStrategy haltStrategy = actor.activeWeapon.configuration.haltStrategy;
+						bool flag = haltStrategy == Weapon.HaltStrategy.PreferredAnyRange || haltStrategy == Weapon.HaltStrategy.PreferredLongRange;
+						bool flag2 = haltStrategy == Weapon.HaltStrategy.AlwaysLongRange || haltStrategy == Weapon.HaltStrategy.PreferredLongRange;
+						if (((!flag || targetEffectiveness == EvaluatedWeaponEffectiveness.Preferred || targetEffectiveness == EvaluatedWeaponEffectiveness.PreferredRangePenalty) && (!flag2 || targetDistance > PARAMETERS.HALT_LONG_RANGE_ENGAGEMENT_RANGE)) || (Prone() && IsMoving()))
+						{
+							Halt(1f);
+						}
+					}
+				}
+				yield return 0;
+			}
+			else
+			{
+				yield return 0;
+			}
+		}
+	}
+}
