@@ -6,11 +6,9 @@ using UnityEngine.Assertions;
 using Pathfinding;
 using Pathfinding.RVO;
 using Pathfinding.Util;
-using Ravenfield.SpecOps;
-using Ravenfield.Trigger;
 using System.Linq;
 
-public partial class AiActorController : ActorController, Ravenfield.Trigger.IScriptedPathSeekerCallbackTarget
+public partial class AiActorController : ActorController, IScriptedPathSeekerCallbackTarget
 {
 	public enum EvaluatedWeaponEffectiveness
 	{

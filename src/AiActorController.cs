@@ -1,10 +1,447 @@
 using System;
 using System.Collections.Generic;
-using Ravenfield.Trigger;
 using UnityEngine;
 
 public partial class AiActorController : ActorController, IScriptedPathSeekerCallbackTarget
 {
+	public struct GotoRequest
+	{
+		public Vector3 destination;
+
+		public bool closestOnNavmesh;
+	}
+
+	public class Focus
+	{
+		public float gain;
+
+		public float distance;
+
+		public Focus(float gain)
+		{
+			this.gain = gain;
+		}
+
+		public void UpdateTargetDistance(float targetDistance)
+		{
+			distance = Mathf.MoveTowards(distance, targetDistance, gain * Time.deltaTime);
+		}
+	}
+
+	public const float PLANE_START_ATTACK_DOT = 0.9f;
+
+	private const float ARRIVE_DISTANCE = 1f;
+
+	private const float TEMPORARY_COVER_DISTANCE = 4f;
+
+	private const float STRAFE_DISTANCE = 3f;
+
+	private const float FOLLOW_DISTANCE = 3f;
+
+	private const float PLAYER_APPROACH_DISTANCE = 15f;
+
+	public AiParameters PARAMETERS = new AiParameters
+	{
+		HALT_LONG_RANGE_ENGAGEMENT_RANGE = 50f,
+		FOCUS_DISTANCE_GAIN_INFANTRY = 20f,
+		FOCUS_DISTANCE_GAIN_VEHICLES = 40f,
+		FOCUS_DISTANCE_GAIN_HUGE_VEHICLES = 80f,
+		TAKING_FIRE_REACTION_TIME = 2f,
+		MISSILE_LAUNCH_COUNTERMEASURE_TIME_MIN = 0.5f,
+		MISSILE_LAUNCH_COUNTERMEASURE_TIME_MAX = 1.5f
+	};
+
+	public Squad squad;
+
+	public Actor target;
+
+	public Vehicle targetVehicle;
+
+	public Vehicle repairTarget;
+
+	public int waypoint;
+
+	public GotoRequest lastGotoRequest;
+
+	public bool isSprinting;
+
+	public bool combatMovementHasOverridenLeaderPath;
+
+	public bool engageTargetWhileProne;
+
+	public bool cachedIsFollowing;
+
+	public bool aboutToEnterCaptureZoneAttack;
+
+	public float vehicleSpeedLimitMultiplier = 1f;
+
+	public bool forceAntiStuckReverse;
+
+	public int antiStuckEvents;
+
+	public bool signalPassengersEnterAircraft;
+
+	public bool waitForPlayer;
+
+	public bool canTurnCarTowardsWaypoint;
+
+	public Vector3 takingFireDirection;
+
+	public Focus infantryFocus;
+
+	public Focus vehicleFocus;
+
+	public Focus hugeVehicleFocus;
+
+	public TimedAction countermeasureReactAction = new TimedAction(1f);
+
+	public TimedAction vehicleIsNotStuckAction = new TimedAction(2.5f);
+
+	public TimedAction forceReverseAction = new TimedAction(1.5f);
+
+	public TimedAction attackRunAction = new TimedAction(4f);
+
+	public TimedAction attackRunCooldownAction = new TimedAction(8f);
+
+	public TimedAction helicopterTakeoffAction = new TimedAction(2f);
+
+	public TimedAction sprintCooldownAction = new TimedAction(8f);
+
+	public TimedAction keepTargetAction = new TimedAction(3f);
+
+	private TimedAction sprintAction = new TimedAction(4f);
+
+	private TimedAction haltAction = new TimedAction(1f);
+
+	private TimedAction takingFireAction = new TimedAction(2f);
+
+	private TimedAction temporaryCoverAction = new TimedAction(4f);
+
+	private TimedAction strafeAction = new TimedAction(2f);
+
+	private TimedAction gotoFollowPointCooldownAction = new TimedAction(1f);
+
+	private Vector3[] path;
+
+	public bool isSquadLeader
+	{
+		get
+		{
+			return squad != null && squad.leader == this;
+		}
+	}
+
+	public bool hasPath
+	{
+		get
+		{
+			return path != null && (path[path.Length - 1] - actor.Position()).ToGround().magnitude > ARRIVE_DISTANCE;
+		}
+	}
+
+	public float targetDistance
+	{
+		get
+		{
+			return Vector3.Distance(actor.Position(), target.Position());
+		}
+	}
+
+	public EvaluatedWeaponEffectiveness targetEffectiveness
+	{
+		get
+		{
+			return GetWeaponEffectivenessAgainstTarget(actor.activeWeapon, target);
+		}
+	}
+
+	private void Start()
+	{
+		infantryFocus = new Focus(PARAMETERS.FOCUS_DISTANCE_GAIN_INFANTRY);
+		vehicleFocus = new Focus(PARAMETERS.FOCUS_DISTANCE_GAIN_VEHICLES);
+		hugeVehicleFocus = new Focus(PARAMETERS.FOCUS_DISTANCE_GAIN_HUGE_VEHICLES);
+		StartCoroutine(SwitchOccupantVehicleType());
+		StartCoroutine(SquadRoutine());
+		StartCoroutine(CombatRoutine());
+	}
+
+	public bool HasTarget()
+	{
+		return target != null;
+	}
+
+	public bool HasSpottedTarget()
+	{
+		return HasTarget() && ActorManager.ActorsCanSeeEachOther(actor, target);
+	}
+
+	public void SetTarget(Actor newTarget)
+	{
+		if (newTarget != target)
+		{
+			engageTargetWhileProne = false;
+		}
+		target = newTarget;
+		keepTargetAction.Start();
+	}
+
+	public void DropTarget()
+	{
+		target = null;
+		engageTargetWhileProne = false;
+	}
+
+	public bool KeepTarget()
+	{
+		return !IsTakingFire();
+	}
+
+	public EvaluatedWeaponEffectiveness GetWeaponEffectivenessAgainstTarget(Weapon weapon, Actor target)
+	{
+		Weapon.Effectiveness effectiveness = target.seat != null ? weapon.configuration.effVehicle : weapon.configuration.effInfantry;
+		if (effectiveness == Weapon.Effectiveness.Preferred)
+		{
+			return EvaluatedWeaponEffectiveness.Preferred;
+		}
+		return effectiveness == Weapon.Effectiveness.Yes ? EvaluatedWeaponEffectiveness.Standard : EvaluatedWeaponEffectiveness.No;
+	}
+
+	public void MarkTakingFire(Vector3 direction)
+	{
+		takingFireDirection = direction;
+		takingFireAction.StartLifetime(PARAMETERS.TAKING_FIRE_REACTION_TIME);
+	}
+
+	public bool IsTakingFire()
+	{
+		return !takingFireAction.TrueDone();
+	}
+
+	public bool HasPath()
+	{
+		return hasPath;
+	}
+
+	public Vector3 GetWaypointDelta()
+	{
+		return path[waypoint] - actor.Position();
+	}
+
+	public Vector3 GetUpcomingBetweenWaypointsDelta()
+	{
+		return path[waypoint + 1] - path[waypoint];
+	}
+
+	public bool IsLastWaypoint()
+	{
+		return waypoint >= path.Length - 1;
+	}
+
+	public void Goto(Vector3 point, bool sprint)
+	{
+		SetPath(point, true, sprint);
+	}
+
+	public void GotoExactDestination(Vector3 point, bool sprint)
+	{
+		SetPath(point, false, sprint);
+	}
+
+	public void GotoTargetVehicle(bool sprint)
+	{
+		GotoExactDestination(targetVehicle.transform.position, sprint);
+	}
+
+	public void RecalculatePath()
+	{
+		SetPath(lastGotoRequest.destination, lastGotoRequest.closestOnNavmesh, false);
+	}
+
+	private void SetPath(Vector3 destination, bool closestOnNavmesh, bool sprint)
+	{
+		lastGotoRequest.destination = destination;
+		lastGotoRequest.closestOnNavmesh = closestOnNavmesh;
+		path = new Vector3[] { destination };
+		waypoint = 0;
+		if (sprint)
+		{
+			StartSprint();
+		}
+	}
+
+	public void CancelPath(bool clearTargetVehicle)
+	{
+		path = null;
+		if (clearTargetVehicle)
+		{
+			DropTargetVehicle();
+		}
+	}
+
+	public void GotoFollowPoint()
+	{
+		Actor leader = squad.leader.actor;
+		gotoFollowPointCooldownAction.Start();
+		Goto(leader.Position() - leader.transform.forward * FOLLOW_DISTANCE, false);
+	}
+
+	public bool GotoFollowPointIsCoolingDown()
+	{
+		return !gotoFollowPointCooldownAction.TrueDone();
+	}
+
+	public void Halt(float seconds)
+	{
+		haltAction.StartLifetime(seconds);
+	}
+
+	public bool IsHalted()
+	{
+		return !haltAction.TrueDone();
+	}
+
+	public bool IsMoving()
+	{
+		return hasPath && !IsHalted();
+	}
+
+	public bool UpdateSprintFlag()
+	{
+		return !sprintAction.TrueDone() && IsMoving() && !isSeated;
+	}
+
+	public void StartSprint()
+	{
+		sprintAction.Start();
+		sprintCooldownAction.Start();
+	}
+
+	public bool AllowCombatOverrideMovement()
+	{
+		return !isSeated && !IsEnteringVehicle() && !IsInTemporaryCover();
+	}
+
+	public void FindTemporaryCoverTowardsDirection(Vector3 direction)
+	{
+		CombatGoto(actor.Position() + direction.ToGround().normalized * TEMPORARY_COVER_DISTANCE);
+		temporaryCoverAction.Start();
+	}
+
+	public void FindTemporaryCoverTowardsPosition(Vector3 position)
+	{
+		FindTemporaryCoverTowardsDirection(position - actor.Position());
+	}
+
+	public bool IsInTemporaryCover()
+	{
+		return !temporaryCoverAction.TrueDone();
+	}
+
+	public void StrafeTarget()
+	{
+		Vector3 delta = target.Position() - actor.Position();
+		float side = UnityEngine.Random.Range(-1f, 1f) < 0f ? -STRAFE_DISTANCE : STRAFE_DISTANCE;
+		CombatGoto(actor.Position() + new Vector3(delta.z, 0f, -delta.x).normalized * side);
+		strafeAction.Start();
+	}
+
+	public bool IsStrafingTarget()
+	{
+		return !strafeAction.TrueDone();
+	}
+
+	private void CombatGoto(Vector3 point)
+	{
+		Goto(point, false);
+		combatMovementHasOverridenLeaderPath |= isSquadLeader;
+	}
+
+	public bool IsMeleeCharging()
+	{
+		return HasSpottedTarget() && actor.activeWeapon != null && actor.activeWeapon.configuration.melee;
+	}
+
+	public void CheckEngageTargetWhileProne()
+	{
+		engageTargetWhileProne = target.seat == null && targetDistance > PARAMETERS.HALT_LONG_RANGE_ENGAGEMENT_RANGE;
+	}
+
+	public bool Prone()
+	{
+		return engageTargetWhileProne;
+	}
+
+	public void PushAntiStuckEvent()
+	{
+		antiStuckEvents++;
+	}
+
+	public bool PlayerIsApproaching()
+	{
+		Actor player = ActorManager.instance.player;
+		return player != null && player.seat == null && Vector3.Distance(player.Position(), actor.Position()) < PLAYER_APPROACH_DISTANCE;
+	}
+
+	public bool HasTargetVehicle()
+	{
+		return targetVehicle != null;
+	}
+
+	public bool IsEnteringVehicle()
+	{
+		return HasTargetVehicle() && !isSeated;
+	}
+
+	public void DropTargetVehicle()
+	{
+		targetVehicle = null;
+	}
+
+	public void EnterSeat(Seat seat)
+	{
+		seat.occupant = actor;
+		actor.seat = seat;
+		DropTargetVehicle();
+		vehicleIsNotStuckAction.Start();
+	}
+
+	public void LeaveVehicle(bool forced)
+	{
+		actor.transform.position = actor.seat.vehicle.transform.position;
+		actor.seat.occupant = null;
+		actor.seat = null;
+	}
+
+	public void CreateRougeSquad()
+	{
+		DropTargetVehicle();
+		Squad.Order order = squad != null ? squad.order : null;
+		squad?.members.Remove(this);
+		new Squad(this).order = order;
+	}
+
+	public bool IsPatrolingBase()
+	{
+		return squad.order != null && squad.order.type == Squad.Order.Type.PatrolBase;
+	}
+
+	public bool IsRepairing()
+	{
+		return repairTarget != null;
+	}
+
+	public void SwitchToRepairWeapon()
+	{
+		foreach (Weapon weapon in actor.weapons)
+		{
+			if (weapon.CanRepair())
+			{
+				actor.activeWeapon = weapon;
+				return;
+			}
+		}
+	}
+
 	private IEnumerator<object> AgentRoutine()
 	{
 		yield return 0;

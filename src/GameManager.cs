@@ -1,0 +1,8 @@
+public class GameManager
+{
+	public static int PlayerTeam()
+	{
+		Actor player = ActorManager.instance.player;
+		return player != null ? player.team : -1;
+	}
+}
