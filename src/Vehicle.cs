@@ -5,15 +5,15 @@ public class Vehicle : MonoBehaviour
 {
 	public enum AiType
 	{
-		Roam,
-		Transport
+		FollowRoute,
+		Roam
 	}
 
 	public List<Seat> seats = new List<Seat>();
 
 	public bool stuck;
 
-	public AiType aiType = AiType.Transport;
+	public AiType aiType;
 
 	public float pathingRadius = 1f;
 
