@@ -88,7 +88,7 @@ public class Squad
 
 	public bool AllowTakeTemporaryCover()
 	{
-		return order == null || order.type != Order.Type.Attack;
+		return !HasPlayerLeader();
 	}
 
 	public void Update()

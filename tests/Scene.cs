@@ -29,6 +29,14 @@ public class Scene
 		return soldier;
 	}
 
+	public static ActorController NewPlayer(float x, float z)
+	{
+		ActorManager.instance.player = NewActor(0, x, z);
+		ActorController controller = ActorManager.instance.player.gameObject.AddComponent<ActorController>();
+		controller.actor = ActorManager.instance.player;
+		return controller;
+	}
+
 	public static T NewVehicle<T>(int seats, float x, float z, float y = 0f) where T : Vehicle, new()
 	{
 		GameObject gameObject = new GameObject();

@@ -10,7 +10,7 @@ public class SquadRoutineTests : Scene
 		AiActorController fighter = NewSoldier(0f, 0f);
 		Attack(new Squad(runner), 500f, 100f);
 		Attack(new Squad(fighter), 0f, 100f);
-		NewActor(1, 0f, -50f);
+		fighter.SetTarget(NewActor(1, 0f, -200f));
 		Engine.Run(0.5f);
 		Assert.True(runner.isSprinting);
 		Assert.True(fighter.HasTarget() && fighter.hasPath);
@@ -27,14 +27,13 @@ public class SquadRoutineTests : Scene
 		Assert.True(Vector3.Distance(move, order.target.transform.position) <= 10f);
 		Assert.False(leader.aboutToEnterCaptureZoneAttack);
 
-		Actor enemy = NewActor(1, 10f, 0f);
-		Engine.Run(0.3f);
+		leader.MarkTakingFire(new Vector3(-1f, 0f, 0f));
+		Engine.Frame();
 		Assert.True(leader.combatMovementHasOverridenLeaderPath);
-		Assert.NotEqual(move, leader.lastGotoRequest.destination);
+		Assert.Equal(new Vector3(-4f, 0f, 0f), leader.lastGotoRequest.destination);
 
-		enemy.transform.position = new Vector3(0f, 0f, -1000f);
 		leader.transform.position = leader.lastGotoRequest.destination;
-		Engine.Run(3.5f);
+		Engine.Frame();
 		Assert.Equal(move, leader.lastGotoRequest.destination);
 		Assert.False(leader.combatMovementHasOverridenLeaderPath);
 
@@ -48,13 +47,13 @@ public class SquadRoutineTests : Scene
 	}
 
 	[Fact]
-	public void SoldierTakesCoverUnderFireAndAttackingSoldierStrafesCloseTarget()
+	public void SoldierTakesCoverUnderFireAndStrafesCloseTargetUnderPlayer()
 	{
 		AiActorController shot = NewSoldier(500f, 0f);
 		new Squad(shot);
 		shot.MarkTakingFire(new Vector3(1f, 0f, 0f));
 		AiActorController attacker = NewSoldier(0f, 0f);
-		Attack(new Squad(attacker), 0f, 100f);
+		new Squad(NewPlayer(0f, -10f), attacker);
 		NewActor(1, 20f, 0f);
 		Engine.Run(0.3f);
 		Assert.True(shot.IsInTemporaryCover());
@@ -79,13 +78,8 @@ public class SquadRoutineTests : Scene
 		Squad.Order order = Attack(droppedSquad, 2000f, 100f);
 		droppedSquad.passengersDroppedoutsideTransportVehicle = true;
 
-		Actor player = NewActor(0, 3000f, 50f);
-		ActorManager.instance.player = player;
-		ActorController playerController = player.gameObject.AddComponent<ActorController>();
-		playerController.actor = player;
-		Car car = NewVehicle<Car>(2, 3000f, 0f);
-		AiActorController rider = Driver(car);
-		new Squad(playerController, rider);
+		AiActorController rider = Driver(NewVehicle<Car>(2, 3000f, 0f));
+		new Squad(NewPlayer(3000f, 50f), rider);
 		Engine.Run(0.3f);
 
 		Assert.True(Vector3.Distance(patroller.lastGotoRequest.destination, patrolBase.transform.position) <= patrolBase.patrolRange);
