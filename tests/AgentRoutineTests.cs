@@ -110,8 +110,7 @@ public class AgentRoutineTests : Scene
 	{
 		AiActorController driver = Driver(NewVehicle<Car>(2, 0f, 0f));
 		Attack(driver.squad, 0f, 200f);
-		Actor player = NewActor(0, 5f, 0f);
-		ActorManager.instance.player = player;
+		Actor player = NewPlayer(5f, 0f).actor;
 		Engine.Run(0.3f);
 		Assert.True(driver.waitForPlayer);
 
