@@ -26,11 +26,14 @@ public class ActorManager : MonoBehaviour
 	public static Actor GetNextTargetOfActor(Actor actor)
 	{
 		Actor nearest = null;
+		float nearestDistance = float.MaxValue;
 		foreach (Actor other in instance.actors)
 		{
-			if (other.team != actor.team && ActorsCanSeeEachOther(actor, other) && (nearest == null || Vector3.Distance(actor.Position(), other.Position()) < Vector3.Distance(actor.Position(), nearest.Position())))
+			float distance = Vector3.Distance(actor.Position(), other.Position());
+			if (other.team != actor.team && distance < nearestDistance && ActorsCanSeeEachOther(actor, other))
 			{
 				nearest = other;
+				nearestDistance = distance;
 			}
 		}
 		return nearest;
