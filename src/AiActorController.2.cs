@@ -303,13 +303,12 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	UnityEngine.Vector3 vehicleForward = localMatrix.MultiplyVector(UnityEngine.Vector3.forward);
 	
 	if (this.isSquadLeader && vehicleUpDirection.y < 0f && vehicleType!=typeof(Airplane)) {
-	// A flipped vehicle is given up only after vehicleIsNotStuckAction has run out; until then the
-	// lifetime is restarted each tick.
+	// A flipped vehicle is given up once vehicleIsNotStuckAction, restarted each tick while the
+	// leader is upright, has run out.
 	if (this.vehicleIsNotStuckAction.TrueDone()) {
 	vehicle.stuck = true;
 	this.squad.ContinueOnFoot();
-	} else
-	this.vehicleIsNotStuckAction.StartLifetime(2.5f);
+	}
 	} else if (this.isSquadLeader) {
 	// A leader who is not flipped just restarts the timer and skips the path and anti-stuck steps
 	// below.
