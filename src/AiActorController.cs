@@ -160,7 +160,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 		infantryFocus = new Focus(PARAMETERS.FOCUS_DISTANCE_GAIN_INFANTRY);
 		vehicleFocus = new Focus(PARAMETERS.FOCUS_DISTANCE_GAIN_VEHICLES);
 		hugeVehicleFocus = new Focus(PARAMETERS.FOCUS_DISTANCE_GAIN_HUGE_VEHICLES);
-		StartCoroutine(SwitchOccupantVehicleType());
+		StartCoroutine(FlipDelayAgentRoutine());
 		StartCoroutine(SquadRoutine());
 		StartCoroutine(CombatRoutine());
 	}

@@ -97,7 +97,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 
 	public delegate bool DelVerifyPath(Path path);
 
-	private IEnumerator SwitchOccupantVehicleType() {
+	private IEnumerator FlipDelayAgentRoutine() {
 	yield return 0;
 	while (true) {
 	// Clears a boarding target whose object has been deactivated, so the actor does not keep
@@ -272,7 +272,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	yield return 0;
 	}
 	}
-	IEnumerator AiDriverUpwardsSpiral() {
+	IEnumerator AiDriverFlipTimerRoutine() {
 	yield return 0;
 	while (true) {
 	if (!this.isDriver /* Maybe was in a vehicle before */ && this.targetVehicle != null && !this.targetVehicle.gameObject.activeInHierarchy) {
@@ -411,7 +411,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	yield return 0;
 	}
 	}
-	IEnumerator AiDriverGaiusDefense() {
+	IEnumerator AiDriverRoutine() {
 	yield return 0;
 	while (true) {
 	if (!this.isDriver /* Maybe was in a vehicle before */ && this.targetVehicle != null && !this.targetVehicle.gameObject.activeInHierarchy) {
