@@ -266,7 +266,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	}
 	else {
 	// A full vehicle makes the actor split off into a new squad rather than keep waiting.
-	this.CreateRougeSquad();
+	this.CreateRogueSquad();
 	}
 	}
 	yield return 0;
@@ -405,7 +405,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	this.EnterSeat(this.targetVehicle.GetEmptySeat(desiredEmptySeatIsPassenger));
 	}
 	else {
-	this.CreateRougeSquad();
+	this.CreateRogueSquad();
 	}
 	}
 	yield return 0;
@@ -539,7 +539,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	this.EnterSeat(this.targetVehicle.GetEmptySeat(desiredEmptySeatIsPassenger));
 	}
 	else {
-	this.CreateRougeSquad();
+	this.CreateRogueSquad();
 	}
 	}
 	yield return 0;

@@ -412,7 +412,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 		actor.seat = null;
 	}
 
-	public void CreateRougeSquad()
+	public void CreateRogueSquad()
 	{
 		DropTargetVehicle();
 		Squad.Order order = squad != null ? squad.order : null;
@@ -601,7 +601,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 				else
 				{
 					// The vehicle filled up on the way, so this actor splits off into a new squad.
-					CreateRougeSquad();
+					CreateRogueSquad();
 				}
 			}
 			yield return 0;
@@ -686,7 +686,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 						GotoFollowPoint();
 					}
 				}
-				else if (!HasPath() && squad.passengersDroppedoutsideTransportVehicle && !squad.pickingUpPassengers && squad.order != null)
+				else if (!HasPath() && squad.passengersDroppedOutsideTransportVehicle && !squad.pickingUpPassengers && squad.order != null)
 				{
 					Vector3 position2 = squad.order.target.RandomPositionInCaptureZone();
 					Goto(position2, false);
@@ -844,7 +844,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 				}
 				else
 				{
-					CreateRougeSquad();
+					CreateRogueSquad();
 				}
 			}
 			yield return 0;

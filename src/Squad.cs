@@ -24,7 +24,7 @@ public class Squad
 
 	public Order order;
 
-	public bool passengersDroppedoutsideTransportVehicle;
+	public bool passengersDroppedOutsideTransportVehicle;
 
 	private Vector3? lastMoveSegment;
 
@@ -78,7 +78,7 @@ public class Squad
 			}
 		}
 		squadVehicle = null;
-		passengersDroppedoutsideTransportVehicle = true;
+		passengersDroppedOutsideTransportVehicle = true;
 	}
 
 	public bool HasPlayerLeader()
@@ -103,7 +103,7 @@ public class Squad
 		{
 			if (member is AiActorController follower)
 			{
-				follower.cachedIsFollowing = member != leader && !member.isSeated && !follower.HasTargetVehicle() && !passengersDroppedoutsideTransportVehicle;
+				follower.cachedIsFollowing = member != leader && !member.isSeated && !follower.HasTargetVehicle() && !passengersDroppedOutsideTransportVehicle;
 			}
 		}
 	}

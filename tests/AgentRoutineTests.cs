@@ -77,7 +77,7 @@ public class AgentRoutineTests : Scene
 
 		Engine.Run(2f);
 		Assert.False(driver.isSeated);
-		Assert.True(driver.squad.passengersDroppedoutsideTransportVehicle);
+		Assert.True(driver.squad.passengersDroppedOutsideTransportVehicle);
 	}
 
 	[Fact]

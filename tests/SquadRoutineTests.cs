@@ -76,7 +76,7 @@ public class SquadRoutineTests : Scene
 		new Squad(leader, follower);
 		Squad droppedSquad = new Squad(NewSoldier(2000f, 0f), dropped);
 		Squad.Order order = Attack(droppedSquad, 2000f, 100f);
-		droppedSquad.passengersDroppedoutsideTransportVehicle = true;
+		droppedSquad.passengersDroppedOutsideTransportVehicle = true;
 
 		AiActorController rider = Driver(NewVehicle<Car>(2, 3000f, 0f));
 		new Squad(NewPlayer(3000f, 50f), rider);
