@@ -256,13 +256,13 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	if (this.actor.CanEnterSeat() && this.HasTargetVehicle() && UnityEngine.Vector3.Distance(this.actor.CenterPosition(), this.targetVehicle.transform.position) < 4f + this.targetVehicle.pathingRadius) {
 	this.CancelPath(false);
 	if (!this.targetVehicle.IsFull()) {
-	// A member boarding its own squad's vehicle asks for a non-passenger seat, unless it is the
-	// leader or a player leads the squad.
-	bool desiredEmptySeatIsPassenger = this.squad == null || this.squad.squadVehicle != this.targetVehicle || this.isSquadLeader || this.squad.HasPlayerLeader();
+	// A member boarding its own squad's vehicle under a leader who is not the player asks for a
+	// passenger seat, leaving the wheel to the leader.
+	bool exclusive = this.squad == null || this.squad.squadVehicle != this.targetVehicle || this.isSquadLeader || this.squad.HasPlayerLeader();
 	
 	
 	
-	this.EnterSeat(this.targetVehicle.GetEmptySeat(desiredEmptySeatIsPassenger));
+	this.EnterSeat(this.targetVehicle.GetEmptySeat(exclusive));
 	}
 	else {
 	// A full vehicle makes the actor split off into a new squad rather than keep waiting.
@@ -398,11 +398,11 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	if (this.actor.CanEnterSeat() && this.HasTargetVehicle() && UnityEngine.Vector3.Distance(this.actor.CenterPosition(), this.targetVehicle.transform.position) < 4f + this.targetVehicle.pathingRadius) {
 	this.CancelPath(false);
 	if (!this.targetVehicle.IsFull()) {
-	bool desiredEmptySeatIsPassenger = this.squad == null || this.squad.squadVehicle != this.targetVehicle || this.isSquadLeader || this.squad.HasPlayerLeader();
+	bool exclusive = this.squad == null || this.squad.squadVehicle != this.targetVehicle || this.isSquadLeader || this.squad.HasPlayerLeader();
 	
 	
 	
-	this.EnterSeat(this.targetVehicle.GetEmptySeat(desiredEmptySeatIsPassenger));
+	this.EnterSeat(this.targetVehicle.GetEmptySeat(exclusive));
 	}
 	else {
 	this.CreateRogueSquad();
@@ -532,11 +532,11 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	if (this.actor.CanEnterSeat() && this.HasTargetVehicle() && UnityEngine.Vector3.Distance(this.actor.CenterPosition(), this.targetVehicle.transform.position) < 4f + this.targetVehicle.pathingRadius) {
 	this.CancelPath(false);
 	if (!this.targetVehicle.IsFull()) {
-	bool desiredEmptySeatIsPassenger = this.squad == null || this.squad.squadVehicle != this.targetVehicle || this.isSquadLeader || this.squad.HasPlayerLeader();
+	bool exclusive = this.squad == null || this.squad.squadVehicle != this.targetVehicle || this.isSquadLeader || this.squad.HasPlayerLeader();
 	
 	
 	
-	this.EnterSeat(this.targetVehicle.GetEmptySeat(desiredEmptySeatIsPassenger));
+	this.EnterSeat(this.targetVehicle.GetEmptySeat(exclusive));
 	}
 	else {
 	this.CreateRogueSquad();
