@@ -235,14 +235,14 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	UnityEngine.Vector3 horizontalAttackDelta = attackDelta.ToGround();
 	// Angle of the target below the horizon in degrees (57.29578 is degrees per radian). A target
 	// 50 m below and 50 m away gives 45, which fails the 30-degree test.
-	float aboveFlatAngle = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * 57.29578f;
+	float angleBelowHorizon = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * 57.29578f;
 	
 	
 	if (this.attackRunAction.TrueDone() && this.attackRunCooldownAction.TrueDone()) {
 	// A plane starts a run only when the target is roughly ahead on the ground plane, more than 80
 	// m away horizontally, and less than 30 degrees below. The run and its cooldown both last 8 s,
 	// so a new run can begin as soon as one ends.
-	if (UnityEngine.Vector3.Dot(vehicleForward.ToGround().normalized, horizontalAttackDelta.normalized) > PLANE_START_ATTACK_DOT && horizontalAttackDelta.magnitude > 80f && aboveFlatAngle < 30f) {
+	if (UnityEngine.Vector3.Dot(vehicleForward.ToGround().normalized, horizontalAttackDelta.normalized) > PLANE_START_ATTACK_DOT && horizontalAttackDelta.magnitude > 80f && angleBelowHorizon < 30f) {
 	this.attackRunAction.StartLifetime(8f);
 	this.attackRunCooldownAction.StartLifetime(8f);
 	}
@@ -382,11 +382,11 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	if (vehicleType == typeof(Airplane) && this.actor.seat.HasAnyMountedWeapons() && this.HasSpottedTarget() && this.attackRunAction.TrueDone()) {
 	UnityEngine.Vector3 attackDelta = this.target.CenterPosition() - vehiclePos;
 	UnityEngine.Vector3 horizontalAttackDelta = attackDelta.ToGround();
-	float aboveFlatAngle = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * 57.29578f;
+	float angleBelowHorizon = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * 57.29578f;
 	
 	
 	if (this.attackRunAction.TrueDone() && this.attackRunCooldownAction.TrueDone()) {
-	if (UnityEngine.Vector3.Dot(vehicleForward.ToGround().normalized, horizontalAttackDelta.normalized) > PLANE_START_ATTACK_DOT && horizontalAttackDelta.magnitude > 80f && aboveFlatAngle < 30f) {
+	if (UnityEngine.Vector3.Dot(vehicleForward.ToGround().normalized, horizontalAttackDelta.normalized) > PLANE_START_ATTACK_DOT && horizontalAttackDelta.magnitude > 80f && angleBelowHorizon < 30f) {
 	this.attackRunAction.StartLifetime(8f);
 	this.attackRunCooldownAction.StartLifetime(8f);
 	}
@@ -516,11 +516,11 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	if (vehicleType == typeof(Airplane) && this.actor.seat.HasAnyMountedWeapons() && this.HasSpottedTarget() && this.attackRunAction.TrueDone()) {
 	UnityEngine.Vector3 attackDelta = this.target.CenterPosition() - vehiclePos;
 	UnityEngine.Vector3 horizontalAttackDelta = attackDelta.ToGround();
-	float aboveFlatAngle = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * 57.29578f;
+	float angleBelowHorizon = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * 57.29578f;
 	
 	
 	if (this.attackRunAction.TrueDone() && this.attackRunCooldownAction.TrueDone()) {
-	if (UnityEngine.Vector3.Dot(vehicleForward.ToGround().normalized, horizontalAttackDelta.normalized) > PLANE_START_ATTACK_DOT && horizontalAttackDelta.magnitude > 80f && aboveFlatAngle < 30f) {
+	if (UnityEngine.Vector3.Dot(vehicleForward.ToGround().normalized, horizontalAttackDelta.normalized) > PLANE_START_ATTACK_DOT && horizontalAttackDelta.magnitude > 80f && angleBelowHorizon < 30f) {
 	this.attackRunAction.StartLifetime(8f);
 	this.attackRunCooldownAction.StartLifetime(8f);
 	}

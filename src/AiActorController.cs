@@ -490,17 +490,17 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 				else if (hasPath)
 				{
 					forceAntiStuckReverse = false;
-					bool flag = type == typeof(Car) || type == typeof(Boat) || type == typeof(Tank);
+					bool isCarType = type == typeof(Car) || type == typeof(Boat) || type == typeof(Tank);
 					// Ground vehicles with free seats hold still for a player on their own team
 					// who is walking up, unless the player already leads the squad.
-					waitForPlayer = (flag && !vehicle.IsFull() && actor.team == GameManager.PlayerTeam() && !squad.HasPlayerLeader() && PlayerIsApproaching());
+					waitForPlayer = (isCarType && !vehicle.IsFull() && actor.team == GameManager.PlayerTeam() && !squad.HasPlayerLeader() && PlayerIsApproaching());
 					if (type == typeof(ArcadeCar))
 					{
 						Vector3 waypointDelta = GetWaypointDelta();
 						ArcadeCar arcadeCar = (ArcadeCar)(object)vehicle;
 						canTurnCarTowardsWaypoint = arcadeCar.CanTurnTowards(waypointDelta);
 					}
-					if (!IsLastWaypoint() && flag)
+					if (!IsLastWaypoint() && isCarType)
 					{
 						Vector3 upcomingBetweenWaypointsDelta = GetUpcomingBetweenWaypointsDelta().ToGround();
 						GetWaypointDelta().ToGround();
@@ -513,11 +513,11 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 					}
 					if (squad == null || !squad.pickingUpPassengers)
 					{
-						Vector3 vector = vehicle.LocalVelocity();
+						Vector3 localVelocity = vehicle.LocalVelocity();
 						// Moving forward or backward faster than 1 unit per second, or halting on
 						// purpose, resets the 2.5 s timer, so only 2.5 s of slow travel without a
 						// halt counts as stuck.
-						if (IsHalted() || Mathf.Abs(vector.z) > 1f)
+						if (IsHalted() || Mathf.Abs(localVelocity.z) > 1f)
 						{
 							vehicleIsNotStuckAction.StartLifetime(2.5f);
 						}
@@ -572,14 +572,14 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 				}
 				if (type == typeof(Airplane) && actor.seat.HasAnyMountedWeapons() && HasSpottedTarget() && attackRunAction.TrueDone())
 				{
-					Vector3 vector2 = target.CenterPosition() - transformCenterWorld;
-					Vector3 vector3 = vector2.ToGround();
+					Vector3 attackDelta = target.CenterPosition() - transformCenterWorld;
+					Vector3 horizontalAttackDelta = attackDelta.ToGround();
 					// Pitch below the horizon in degrees, positive when the target is lower than
 					// the plane. Atan2 of rise over ground distance, negated, times 180/pi; a
 					// target 100 m ahead and 100 m below gives +45, which fails the under-30
 					// check, so runs only start on shallow dives.
-					float num = (0f - Mathf.Atan2(vector2.y, vector3.magnitude)) * 57.29578f;
-					if (attackRunAction.TrueDone() && attackRunCooldownAction.TrueDone() && Vector3.Dot(forward.ToGround().normalized, vector3.normalized) > PLANE_START_ATTACK_DOT && vector3.magnitude > 80f && num < 30f)
+					float angleBelowHorizon = (0f - Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude)) * 57.29578f;
+					if (attackRunAction.TrueDone() && attackRunCooldownAction.TrueDone() && Vector3.Dot(forward.ToGround().normalized, horizontalAttackDelta.normalized) > PLANE_START_ATTACK_DOT && horizontalAttackDelta.magnitude > 80f && angleBelowHorizon < 30f)
 					{
 						attackRunAction.StartLifetime(8f);
 						attackRunCooldownAction.StartLifetime(8f);
@@ -642,11 +642,11 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 				squad.Update();
 				if (squad.order != null && squad.order.type == Squad.Order.Type.Attack && squad.order.target != null)
 				{
-					float num = Vector3.Distance(base.transform.position, squad.order.target.transform.position);
+					float distance = Vector3.Distance(base.transform.position, squad.order.target.transform.position);
 					float captureRange = squad.order.target.GetCaptureRange();
 					// True only in the ring between one and two capture ranges from the attack
 					// target; inside the zone it is false again.
-					aboutToEnterCaptureZoneAttack = num < 2f * captureRange && num > captureRange;
+					aboutToEnterCaptureZoneAttack = distance < 2f * captureRange && distance > captureRange;
 				}
 			}
 			if (!isSeated && AllowCombatOverrideMovement())
@@ -751,15 +751,15 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 				else if (hasPath)
 				{
 					forceAntiStuckReverse = false;
-					bool flag = type == typeof(Car) || type == typeof(Boat) || type == typeof(Tank);
-					waitForPlayer = (flag && !vehicle.IsFull() && actor.team == GameManager.PlayerTeam() && !squad.HasPlayerLeader() && PlayerIsApproaching());
+					bool isCarType = type == typeof(Car) || type == typeof(Boat) || type == typeof(Tank);
+					waitForPlayer = (isCarType && !vehicle.IsFull() && actor.team == GameManager.PlayerTeam() && !squad.HasPlayerLeader() && PlayerIsApproaching());
 					if (type == typeof(ArcadeCar))
 					{
 						Vector3 waypointDelta = GetWaypointDelta();
 						ArcadeCar arcadeCar = (ArcadeCar)(object)vehicle;
 						canTurnCarTowardsWaypoint = arcadeCar.CanTurnTowards(waypointDelta);
 					}
-					if (!IsLastWaypoint() && flag)
+					if (!IsLastWaypoint() && isCarType)
 					{
 						Vector3 upcomingBetweenWaypointsDelta = GetUpcomingBetweenWaypointsDelta().ToGround();
 						GetWaypointDelta().ToGround();
@@ -770,8 +770,8 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 					}
 					if (squad == null || !squad.pickingUpPassengers)
 					{
-						Vector3 vector = vehicle.LocalVelocity();
-						if (IsHalted() || Mathf.Abs(vector.z) > 1f)
+						Vector3 localVelocity = vehicle.LocalVelocity();
+						if (IsHalted() || Mathf.Abs(localVelocity.z) > 1f)
 						{
 							vehicleIsNotStuckAction.StartLifetime(2.5f);
 						}
@@ -821,13 +821,13 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 				}
 				if (type == typeof(Airplane) && actor.seat.HasAnyMountedWeapons() && HasSpottedTarget() && attackRunAction.TrueDone())
 				{
-					Vector3 vector2 = target.CenterPosition() - transformCenterWorld;
-					Vector3 vector3 = vector2.ToGround();
+					Vector3 attackDelta = target.CenterPosition() - transformCenterWorld;
+					Vector3 horizontalAttackDelta = attackDelta.ToGround();
 					// Same dive-angle rule as the other routine: negated atan2 of height over
 					// ground distance, in degrees, must stay under 30, and the target must be over
 					// 80 m away on the ground.
-					float num = (0f - Mathf.Atan2(vector2.y, vector3.magnitude)) * 57.29578f;
-					if (attackRunAction.TrueDone() && attackRunCooldownAction.TrueDone() && Vector3.Dot(forward.ToGround().normalized, vector3.normalized) > PLANE_START_ATTACK_DOT && vector3.magnitude > 80f && num < 30f)
+					float angleBelowHorizon = (0f - Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude)) * 57.29578f;
+					if (attackRunAction.TrueDone() && attackRunCooldownAction.TrueDone() && Vector3.Dot(forward.ToGround().normalized, horizontalAttackDelta.normalized) > PLANE_START_ATTACK_DOT && horizontalAttackDelta.magnitude > 80f && angleBelowHorizon < 30f)
 					{
 						attackRunAction.StartLifetime(8f);
 						attackRunCooldownAction.StartLifetime(8f);
@@ -900,9 +900,9 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 					if (actor.activeWeapon != null && actor.activeWeapon.configuration.haltStrategy > Weapon.HaltStrategy.Never && !IsTakingFire())
 					{
 						Weapon.HaltStrategy haltStrategy = actor.activeWeapon.configuration.haltStrategy;
-						bool flag = haltStrategy == Weapon.HaltStrategy.PreferredAnyRange || haltStrategy == Weapon.HaltStrategy.PreferredLongRange;
-						bool flag2 = haltStrategy == Weapon.HaltStrategy.AlwaysLongRange || haltStrategy == Weapon.HaltStrategy.PreferredLongRange;
-						if (((!flag || targetEffectiveness == EvaluatedWeaponEffectiveness.Preferred || targetEffectiveness == EvaluatedWeaponEffectiveness.PreferredRangePenalty) && (!flag2 || targetDistance > PARAMETERS.HALT_LONG_RANGE_ENGAGEMENT_RANGE)) || (Prone() && IsMoving()))
+						bool haltsOnlyWhenPreferred = haltStrategy == Weapon.HaltStrategy.PreferredAnyRange || haltStrategy == Weapon.HaltStrategy.PreferredLongRange;
+						bool haltsOnlyAtLongRange = haltStrategy == Weapon.HaltStrategy.AlwaysLongRange || haltStrategy == Weapon.HaltStrategy.PreferredLongRange;
+						if (((!haltsOnlyWhenPreferred || targetEffectiveness == EvaluatedWeaponEffectiveness.Preferred || targetEffectiveness == EvaluatedWeaponEffectiveness.PreferredRangePenalty) && (!haltsOnlyAtLongRange || targetDistance > PARAMETERS.HALT_LONG_RANGE_ENGAGEMENT_RANGE)) || (Prone() && IsMoving()))
 						{
 							Halt(1f);
 						}
