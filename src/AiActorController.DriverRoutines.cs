@@ -162,7 +162,6 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	
 	if (!this.IsLastWaypoint() && isCarType) {
 	UnityEngine.Vector3 nextUpcomingWaypointDelta = this.GetUpcomingBetweenWaypointsDelta().ToGround();
-	UnityEngine.Vector3 waypointDelta = this.GetWaypointDelta().ToGround();
 	// If the next two waypoints meet on the ground plane, the current one is skipped so the car
 	// does not aim at a zero-length segment.
 	if (nextUpcomingWaypointDelta == UnityEngine.Vector3.zero) {
@@ -329,7 +328,6 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	
 	if (!this.IsLastWaypoint() && isCarType) {
 	UnityEngine.Vector3 nextUpcomingWaypointDelta = this.GetUpcomingBetweenWaypointsDelta().ToGround();
-	UnityEngine.Vector3 waypointDelta = this.GetWaypointDelta().ToGround();
 	if (nextUpcomingWaypointDelta == UnityEngine.Vector3.zero) {
 	this.waypoint++;
 	}
@@ -463,7 +461,6 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	
 	if (!this.IsLastWaypoint() && isCarType) {
 	UnityEngine.Vector3 nextUpcomingWaypointDelta = this.GetUpcomingBetweenWaypointsDelta().ToGround();
-	UnityEngine.Vector3 waypointDelta = this.GetWaypointDelta().ToGround();
 	if (nextUpcomingWaypointDelta == UnityEngine.Vector3.zero) {
 	this.waypoint++;
 	}

@@ -447,7 +447,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 		yield return 0;
 		while (true)
 		{
-			if (!base.isDriver && targetVehicle != null && !targetVehicle.gameObject.activeInHierarchy)
+			if (!isDriver && targetVehicle != null && !targetVehicle.gameObject.activeInHierarchy)
 			{
 				DropTargetVehicle();
 			}
@@ -458,11 +458,10 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 			{
 				countermeasureReactAction.StartLifetime(UnityEngine.Random.Range(PARAMETERS.MISSILE_LAUNCH_COUNTERMEASURE_TIME_MIN, PARAMETERS.MISSILE_LAUNCH_COUNTERMEASURE_TIME_MAX));
 			}
-			if (base.isDriver)
+			if (isDriver)
 			{
 				vehicleSpeedLimitMultiplier = 1f;
-				SpeedLimitZone[] array = ActorManager.instance.speedLimitZones;
-				foreach (SpeedLimitZone speedLimitZone in array)
+				foreach (SpeedLimitZone speedLimitZone in ActorManager.instance.speedLimitZones)
 				{
 					if (speedLimitZone.IsInside(actor.Position()))
 					{
@@ -472,7 +471,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 					}
 				}
 			}
-			if (base.isSeated && actor.seat.vehicle != null && base.isDriver)
+			if (isSeated && actor.seat.vehicle != null && isDriver)
 			{
 				Vehicle vehicle = actor.seat.vehicle;
 				Type type = vehicle.GetType();
@@ -497,13 +496,12 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 					if (type == typeof(ArcadeCar))
 					{
 						Vector3 waypointDelta = GetWaypointDelta();
-						ArcadeCar arcadeCar = (ArcadeCar)(object)vehicle;
+						ArcadeCar arcadeCar = (ArcadeCar)vehicle;
 						canTurnCarTowardsWaypoint = arcadeCar.CanTurnTowards(waypointDelta);
 					}
 					if (!IsLastWaypoint() && isCarType)
 					{
 						Vector3 upcomingBetweenWaypointsDelta = GetUpcomingBetweenWaypointsDelta().ToGround();
-						GetWaypointDelta().ToGround();
 						// The segment after the next waypoint is zero length on the ground, so
 						// that waypoint is skipped for cars, boats and tanks.
 						if (upcomingBetweenWaypointsDelta == Vector3.zero)
@@ -642,7 +640,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 				squad.Update();
 				if (squad.order != null && squad.order.type == Squad.Order.Type.Attack && squad.order.target != null)
 				{
-					float distance = Vector3.Distance(base.transform.position, squad.order.target.transform.position);
+					float distance = Vector3.Distance(transform.position, squad.order.target.transform.position);
 					float captureRange = squad.order.target.GetCaptureRange();
 					// True only in the ring between one and two capture ranges from the attack
 					// target; inside the zone it is false again.
@@ -673,8 +671,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 			{
 				if (!hasPath)
 				{
-					Vector3 position = squad.order.source.RandomPatrolPosition();
-					Goto(position, false);
+					Goto(squad.order.source.RandomPatrolPosition(), false);
 				}
 			}
 			else if (!isSquadLeader)
@@ -688,8 +685,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 				}
 				else if (!HasPath() && squad.passengersDroppedOutsideTransportVehicle && !squad.pickingUpPassengers && squad.order != null)
 				{
-					Vector3 position2 = squad.order.target.RandomPositionInCaptureZone();
-					Goto(position2, false);
+					Goto(squad.order.target.RandomPositionInCaptureZone(), false);
 				}
 				else if (squad.HasPlayerLeader() && isSeated && actor.seat.vehicle.claimingSquad != squad && !actor.seat.vehicle.playerIsInside)
 				{
@@ -713,7 +709,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 		yield return 0;
 		while (true)
 		{
-			if (!base.isDriver && targetVehicle != null && !targetVehicle.gameObject.activeInHierarchy)
+			if (!isDriver && targetVehicle != null && !targetVehicle.gameObject.activeInHierarchy)
 			{
 				DropTargetVehicle();
 			}
@@ -721,11 +717,10 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 			{
 				countermeasureReactAction.StartLifetime(UnityEngine.Random.Range(PARAMETERS.MISSILE_LAUNCH_COUNTERMEASURE_TIME_MIN, PARAMETERS.MISSILE_LAUNCH_COUNTERMEASURE_TIME_MAX));
 			}
-			if (base.isDriver)
+			if (isDriver)
 			{
 				vehicleSpeedLimitMultiplier = 1f;
-				SpeedLimitZone[] array = ActorManager.instance.speedLimitZones;
-				foreach (SpeedLimitZone speedLimitZone in array)
+				foreach (SpeedLimitZone speedLimitZone in ActorManager.instance.speedLimitZones)
 				{
 					if (speedLimitZone.IsInside(actor.Position()))
 					{
@@ -733,7 +728,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 					}
 				}
 			}
-			if (base.isSeated && actor.seat.vehicle != null && base.isDriver)
+			if (isSeated && actor.seat.vehicle != null && isDriver)
 			{
 				Vehicle vehicle = actor.seat.vehicle;
 				Type type = vehicle.GetType();
@@ -756,13 +751,12 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 					if (type == typeof(ArcadeCar))
 					{
 						Vector3 waypointDelta = GetWaypointDelta();
-						ArcadeCar arcadeCar = (ArcadeCar)(object)vehicle;
+						ArcadeCar arcadeCar = (ArcadeCar)vehicle;
 						canTurnCarTowardsWaypoint = arcadeCar.CanTurnTowards(waypointDelta);
 					}
 					if (!IsLastWaypoint() && isCarType)
 					{
 						Vector3 upcomingBetweenWaypointsDelta = GetUpcomingBetweenWaypointsDelta().ToGround();
-						GetWaypointDelta().ToGround();
 						if (upcomingBetweenWaypointsDelta == Vector3.zero)
 						{
 							waypoint++;
@@ -854,12 +848,11 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	private IEnumerator<object> CombatRoutine()
 	{
 		yield return 0;
-		new TimedAction(3f, false);
 		while (true)
 		{
 			if (IsMeleeCharging())
 			{
-				Goto(target.Position() - base.actor.transform.forward, false);
+				Goto(target.Position() - actor.transform.forward, false);
 				StartSprint();
 			}
 			// A kept target is refreshed only while it is visible and the active weapon can hurt
