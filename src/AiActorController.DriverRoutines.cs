@@ -232,9 +232,9 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	if (vehicleType == typeof(Airplane) && this.actor.seat.HasAnyMountedWeapons() && this.HasSpottedTarget() && this.attackRunAction.TrueDone()) {
 	UnityEngine.Vector3 attackDelta = this.target.CenterPosition() - vehiclePos;
 	UnityEngine.Vector3 horizontalAttackDelta = attackDelta.ToGround();
-	// Angle of the target below the horizon in degrees (57.29578 is degrees per radian). A target
-	// 50 m below and 50 m away gives 45, which fails the 30-degree test.
-	float angleBelowHorizon = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * 57.29578f;
+	// Angle of the target below the horizon in degrees. A target 50 m below and 50 m away gives 45,
+	// which fails the 30-degree test.
+	float angleBelowHorizon = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * Mathf.Rad2Deg;
 	
 	
 	if (this.attackRunAction.TrueDone() && this.attackRunCooldownAction.TrueDone()) {
@@ -380,7 +380,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	if (vehicleType == typeof(Airplane) && this.actor.seat.HasAnyMountedWeapons() && this.HasSpottedTarget() && this.attackRunAction.TrueDone()) {
 	UnityEngine.Vector3 attackDelta = this.target.CenterPosition() - vehiclePos;
 	UnityEngine.Vector3 horizontalAttackDelta = attackDelta.ToGround();
-	float angleBelowHorizon = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * 57.29578f;
+	float angleBelowHorizon = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * Mathf.Rad2Deg;
 	
 	
 	if (this.attackRunAction.TrueDone() && this.attackRunCooldownAction.TrueDone()) {
@@ -513,7 +513,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 	if (vehicleType == typeof(Airplane) && this.actor.seat.HasAnyMountedWeapons() && this.HasSpottedTarget() && this.attackRunAction.TrueDone()) {
 	UnityEngine.Vector3 attackDelta = this.target.CenterPosition() - vehiclePos;
 	UnityEngine.Vector3 horizontalAttackDelta = attackDelta.ToGround();
-	float angleBelowHorizon = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * 57.29578f;
+	float angleBelowHorizon = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * Mathf.Rad2Deg;
 	
 	
 	if (this.attackRunAction.TrueDone() && this.attackRunCooldownAction.TrueDone()) {

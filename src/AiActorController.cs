@@ -576,7 +576,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 					// the plane. Atan2 of rise over ground distance, negated, times 180/pi; a
 					// target 100 m ahead and 100 m below gives +45, which fails the under-30
 					// check, so runs only start on shallow dives.
-					float angleBelowHorizon = (0f - Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude)) * 57.29578f;
+					float angleBelowHorizon = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * Mathf.Rad2Deg;
 					if (attackRunAction.TrueDone() && attackRunCooldownAction.TrueDone() && Vector3.Dot(forward.ToGround().normalized, horizontalAttackDelta.normalized) > PLANE_START_ATTACK_DOT && horizontalAttackDelta.magnitude > 80f && angleBelowHorizon < 30f)
 					{
 						attackRunAction.StartLifetime(8f);
@@ -820,7 +820,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 					// Same dive-angle rule as the other routine: negated atan2 of height over
 					// ground distance, in degrees, must stay under 30, and the target must be over
 					// 80 m away on the ground.
-					float angleBelowHorizon = (0f - Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude)) * 57.29578f;
+					float angleBelowHorizon = -Mathf.Atan2(attackDelta.y, horizontalAttackDelta.magnitude) * Mathf.Rad2Deg;
 					if (attackRunAction.TrueDone() && attackRunCooldownAction.TrueDone() && Vector3.Dot(forward.ToGround().normalized, horizontalAttackDelta.normalized) > PLANE_START_ATTACK_DOT && horizontalAttackDelta.magnitude > 80f && angleBelowHorizon < 30f)
 					{
 						attackRunAction.StartLifetime(8f);
@@ -859,7 +859,7 @@ public partial class AiActorController : ActorController, IScriptedPathSeekerCal
 			// it; otherwise the timer runs out and a new target is picked.
 			if (target != null && KeepTarget() && !keepTargetAction.TrueDone())
 			{
-				if (ActorManager.ActorsCanSeeEachOther(actor, target) && actor.activeWeapon != null && GetWeaponEffectivenessAgainstTarget(actor.activeWeapon, target) > 0)
+				if (ActorManager.ActorsCanSeeEachOther(actor, target) && actor.activeWeapon != null && GetWeaponEffectivenessAgainstTarget(actor.activeWeapon, target) > EvaluatedWeaponEffectiveness.No)
 				{
 					keepTargetAction.Start();
 				}

@@ -158,6 +158,8 @@ namespace UnityEngine
 	{
 		public const float PI = (float)Math.PI;
 
+		public const float Rad2Deg = 57.29578f;
+
 		public static float Min(float a, float b) => Math.Min(a, b);
 
 		public static float Abs(float f) => Math.Abs(f);
