@@ -4,24 +4,16 @@ public class TimedAction
 {
 	public float lifetime;
 
-	private bool unscaledTime;
-
 	private float end;
 
-	public TimedAction(float lifetime, bool unscaledTime = false)
+	public TimedAction(float lifetime)
 	{
 		this.lifetime = lifetime;
-		this.unscaledTime = unscaledTime;
-	}
-
-	private float Now()
-	{
-		return unscaledTime ? Time.unscaledTime : Time.time;
 	}
 
 	public void Start()
 	{
-		end = Now() + lifetime;
+		end = Time.time + lifetime;
 	}
 
 	public void StartLifetime(float lifetime)
@@ -32,6 +24,6 @@ public class TimedAction
 
 	public bool TrueDone()
 	{
-		return Now() >= end;
+		return Time.time >= end;
 	}
 }

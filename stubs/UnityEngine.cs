@@ -149,8 +149,6 @@ namespace UnityEngine
 	{
 		public static float time;
 
-		public static float unscaledTime;
-
 		public static float deltaTime = 0.1f;
 	}
 
@@ -199,13 +197,11 @@ namespace UnityEngine
 			starting.Clear();
 			running.Clear();
 			Time.time = 0f;
-			Time.unscaledTime = 0f;
 		}
 
 		public static void Frame()
 		{
 			Time.time += Time.deltaTime;
-			Time.unscaledTime += Time.deltaTime;
 			KeyValuePair<IEnumerator, float>[] resuming = running.ToArray();
 			foreach (MonoBehaviour behaviour in starting.ToArray())
 			{
